@@ -77,7 +77,7 @@ namespace NexusDemo
         {
             p.Children.Add(Table("person", new[] { "Nombre", "Equipo", "Rol", "Estado", "Vacaciones (días)" }, state.People.Select(x => new[] { x.Name, x.Team, x.Role, x.Status, x.VacationDays.ToString() })));
             p.Children.Add(Row(Command("Agregar persona ficticia", () => Apply(() => Store.AddSyntheticPerson(state))),
-                Command("Iniciar salida de la persona elegida", () => Apply(() => Store.StartExit(state, Chosen("person", state.People)?.Id ?? 0)))));
+                Command("Iniciar salida de la persona elegida", () => Apply(() => Store.StartExit(state, ChosenPersonId())))));
         }
         void Requests(StackPanel p)
         {
@@ -92,7 +92,7 @@ namespace NexusDemo
             var quantity = Field(p, "Cantidad (días u horas, de 1 a 30)", new TextBox { Text = "1", MaxLength = 2 });
             var reason = Field(p, "Motivo", new TextBox { MaxLength = 400 });
             // Text that is not a number, or an empty date, reaches Store's own message on the range.
-            p.Children.Add(Command("Crear solicitud", () => { int amount; int.TryParse(quantity.Text, out amount); Apply(() => Store.CreateRequest(state, Chosen("person", state.People)?.Id ?? 0, kind.SelectedItem as string, start.SelectedDate ?? DateTime.MinValue, amount, reason.Text)); }));
+            p.Children.Add(Command("Crear solicitud", () => { int amount; int.TryParse(quantity.Text, out amount); Apply(() => Store.CreateRequest(state, ChosenPersonId(), kind.SelectedItem as string, start.SelectedDate ?? DateTime.MinValue, amount, reason.Text)); }));
         }
         void Journeys(StackPanel p)
         {
@@ -116,8 +116,8 @@ namespace NexusDemo
         {
             p.Children.Add(Table("course", new[] { "Curso", "Tema", "Inscritas", "Completadas" }, state.Courses.Select(c => new[] { c.Name, c.Topic, c.Enrolled.Count.ToString(), c.Finished.Count.ToString() })));
             PersonBox(p);
-            p.Children.Add(Row(Command("Inscribir en el curso elegido", () => Apply(() => Store.Enroll(state, Chosen("course", state.Courses)?.Id ?? 0, Chosen("person", state.People)?.Id ?? 0))),
-                Command("Marcar el curso como completado", () => Apply(() => Store.CompleteCourse(state, Chosen("course", state.Courses)?.Id ?? 0, Chosen("person", state.People)?.Id ?? 0)))));
+            p.Children.Add(Row(Command("Inscribir en el curso elegido", () => Apply(() => Store.Enroll(state, Chosen("course", state.Courses)?.Id ?? 0, ChosenPersonId()))),
+                Command("Marcar el curso como completado", () => Apply(() => Store.CompleteCourse(state, Chosen("course", state.Courses)?.Id ?? 0, ChosenPersonId())))));
         }
         void Documents(StackPanel p)
         {
@@ -165,6 +165,7 @@ namespace NexusDemo
             int i;
             return picks.TryGetValue(key, out i) && i >= 0 ? items[i] : null;
         }
+        int ChosenPersonId() { return Chosen("person", state.People)?.Id ?? 0; }
         void Remember(string key, Selector selector)
         {
             int i;
