@@ -131,8 +131,8 @@ namespace NexusDemo
         {
             LaborProfiles.Validate(profile);
             var full = Path.GetFullPath(target);
-            var parent = Path.GetDirectoryName(full);
             var trimmed = full.TrimEnd(Path.DirectorySeparatorChar);
+            var parent = Path.GetDirectoryName(trimmed);
             // Rejects a drive root. For example, "C:\" trims to "C:", which equals its own trimmed
             // root.
             if (trimmed == Path.GetPathRoot(full).TrimEnd(Path.DirectorySeparatorChar)) throw new InvalidOperationException("Elegí una carpeta propia para la demo.");
@@ -209,6 +209,6 @@ namespace NexusDemo
         /// gives an empty list, while a badly formed date makes ParseExact throw. Validate runs
         /// last, so a returned profile has passed every check.
         /// </summary>
-        public LaborProfile Collect(){ var p=LaborProfiles.New(); p.Country=country.SelectedIndex==0?"CR":country.SelectedIndex==1?"COL":""; p.Regime=regime.SelectedItem as string; p.Payment=payment.SelectedItem as string; p.Activity=activity.SelectedItem as string; p.Shift=shift.SelectedItem as string; decimal d; if(!decimal.TryParse(hours.Text.Replace(',','.'),System.Globalization.NumberStyles.Number,System.Globalization.CultureInfo.InvariantCulture,out d)) throw new InvalidOperationException("Horas diarias inválidas."); p.DailyHours=d; if(!decimal.TryParse(weekly.Text.Replace(',','.'),System.Globalization.NumberStyles.Number,System.Globalization.CultureInfo.InvariantCulture,out d)) throw new InvalidOperationException("Horas semanales inválidas."); p.WeeklyHours=d; p.WorkDaysMask=0; for(int i=0;i<7;i++) if(days[i].IsChecked==true) p.WorkDaysMask |= (1<<i); p.RestDay=rest.SelectedIndex; p.ColombiaPremiumPolicy=premium.SelectedItem as string; p.EffectiveFrom=effective.SelectedDate??DateTime.MinValue; p.AdditionalCompanyDays=dates.Text.Split(new[]{','},StringSplitOptions.RemoveEmptyEntries).Select(s=>DateTime.ParseExact(s.Trim(),"yyyy-MM-dd",System.Globalization.CultureInfo.InvariantCulture)).ToList(); p.AcknowledgedDemoScope=acknowledge.IsChecked==true; p.SavedAt=DateTime.Now; LaborProfiles.Validate(p); return p; }
+        public LaborProfile Collect(){ var p=LaborProfiles.New(); p.Country=country.SelectedIndex==0?"CR":country.SelectedIndex==1?"COL":""; p.Regime=regime.SelectedItem as string; p.Payment=payment.SelectedItem as string; p.Activity=activity.SelectedItem as string; p.Shift=shift.SelectedItem as string; decimal d; if(!decimal.TryParse(hours.Text.Replace(',','.'),System.Globalization.NumberStyles.Number,System.Globalization.CultureInfo.InvariantCulture,out d)) throw new InvalidOperationException("Horas diarias inválidas."); p.DailyHours=d; if(!decimal.TryParse(weekly.Text.Replace(',','.'),System.Globalization.NumberStyles.Number,System.Globalization.CultureInfo.InvariantCulture,out d)) throw new InvalidOperationException("Horas semanales inválidas."); p.WeeklyHours=d; p.WorkDaysMask=0; for(int i=0;i<7;i++) if(days[i].IsChecked==true) p.WorkDaysMask |= (1<<i); p.RestDay=rest.SelectedIndex; p.ColombiaPremiumPolicy=premium.SelectedItem as string; p.EffectiveFrom=effective.SelectedDate??DateTime.MinValue; p.AdditionalCompanyDays=dates.Text.Split(new[]{','},StringSplitOptions.RemoveEmptyEntries).Select(s=>s.Trim()).Where(s=>s.Length>0).Select(s=>DateTime.ParseExact(s,"yyyy-MM-dd",System.Globalization.CultureInfo.InvariantCulture)).ToList(); p.AcknowledgedDemoScope=acknowledge.IsChecked==true; p.SavedAt=DateTime.Now; LaborProfiles.Validate(p); return p; }
     }
 }

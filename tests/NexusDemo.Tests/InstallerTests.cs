@@ -35,7 +35,11 @@ public class InstallerTests : IDisposable
         Assert.Throws<InvalidOperationException>(() => DemoInstall.Install(target, Valid(), Payload("NexusPayload"), Payload("NexusConfig")));
         Assert.Throws<InvalidDataException>(() => DemoInstall.Install(Path.Combine(dir, "Other"), Valid(), new byte[] { 1, 2 }, new byte[0]));
         Assert.Equal(4, Directory.GetFiles(target).Length);
-        Assert.Equal(new[] { target }, Directory.GetFileSystemEntries(dir));
+        // A folder typed with a closing separator is the same folder, in both copies of Install.
+        DemoInstall.Install(Path.Combine(dir, "Slash") + Path.DirectorySeparatorChar, Valid(), Payload("NexusPayload"), Payload("NexusConfig"));
+        NexusDemo.DemoInstall.Install(Path.Combine(dir, "Program") + Path.DirectorySeparatorChar, NexusDemo.LaborProfiles.Load(Path.Combine(target, LaborProfiles.FileName)), Payload("NexusPayload"), Payload("NexusConfig"));
+        Assert.Equal(new[] { "NexusDemo", "Program", "Slash" }, Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+        Assert.Equal(4, Directory.GetFiles(Path.Combine(dir, "Program")).Length);
     }
 
     [Fact]

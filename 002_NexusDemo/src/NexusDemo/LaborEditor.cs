@@ -133,9 +133,9 @@ namespace NexusDemo
             p.ColombiaPremiumPolicy = premium.SelectedItem as string;
             // An empty date picker yields year 1, which fails Validate's year check.
             p.EffectiveFrom = effective.SelectedDate ?? DateTime.MinValue;
-            // Empty pieces between commas are dropped, so blank text gives an empty list; any
-            // piece not exactly in yyyy-MM-dd form makes ParseExact throw FormatException.
-            p.AdditionalCompanyDays = dates.Text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => DateTime.ParseExact(s.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture)).ToList();
+            // Pieces that are empty or only spaces are dropped, so blank text or a trailing ", "
+            // gives no date; any other piece not in yyyy-MM-dd form makes ParseExact throw.
+            p.AdditionalCompanyDays = dates.Text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => DateTime.ParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture)).ToList();
             p.AcknowledgedDemoScope = acknowledge.IsChecked == true;
             p.SavedAt = DateTime.Now;
             LaborProfiles.Validate(p);

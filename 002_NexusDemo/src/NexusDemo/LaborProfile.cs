@@ -141,7 +141,7 @@ namespace NexusDemo
             // Windows executables begin with the bytes MZ, so this rejects an empty or wrong
             // application payload; the config is only checked for null.
             if (application == null || application.Length < 2 || application[0] != 'M' || application[1] != 'Z' || config == null) throw new InvalidDataException("El paquete de aplicación está incompleto.");
-            string parent = Path.GetDirectoryName(full);
+            string parent = Path.GetDirectoryName(full.TrimEnd(Path.DirectorySeparatorChar));
             Directory.CreateDirectory(parent);
             // The stage is a sibling of the target, so Directory.Move, which cannot cross volumes,
             // can rename it into place.
