@@ -2,10 +2,7 @@
  * Stores one setting, whether animations are paused, as a one-word text file. Load and Save are
  * called with an explicit path, normally FilePath.
  */
-using System;
 using System.IO;
-using System.Windows;
-using System.Windows.Threading;
 
 namespace NexusDemo
 {

@@ -5,7 +5,6 @@
  */
 using System;
 using System.IO;
-using System.IO.Pipes;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
