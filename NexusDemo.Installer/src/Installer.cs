@@ -23,7 +23,7 @@ class Installer
     {
         var app = new Application();
         using (Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream("Theme.xaml")) app.Resources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(s));
-        var window = new Window { Title = "Instalación · Nexus Demo 0.4.7", Width = 850, Height = 850, MinWidth = 670, MinHeight = 600, WindowStartupLocation = WindowStartupLocation.CenterScreen, Background = (Brush)new BrushConverter().ConvertFromString("#F5F6FA"), Foreground = Brushes.Black, FontFamily = new System.Windows.Media.FontFamily("Segoe UI") };
+        var window = new Window { Title = "Instalación · Nexus Demo 0.4.7", Width = 850, Height = 850, MinWidth = 670, MinHeight = 600, WindowStartupLocation = WindowStartupLocation.CenterScreen, Background = (Brush)new BrushConverter().ConvertFromString("#F5F6FA"), Foreground = Brushes.Black, FontFamily = new FontFamily("Segoe UI") };
         // Defaults to a per-user folder under local application data; the user may type any path,
         // which Install resolves and checks.
         var target = new TextBox { Text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Programs", "Eltedor", "NexusDemo"), Margin = new Thickness(0, 9, 0, 12) };
