@@ -98,12 +98,12 @@ namespace NexusDemo
         /// Builds four fixed steps, all undone; any kind other than "Onboarding" gets the exit
         /// steps. The id is the maximum over all journeys plus 1.
         /// </summary>
-        private static Journey NewJourney(DemoState s,int id,string kind){ string[] names = kind=="Onboarding" ? new[]{"Preparar bienvenida","Revisar documentos ficticios","Asignar equipo de prueba","Completar inducción"} : new[]{"Revisar pendientes","Registrar entrega de equipo","Simular cierre de accesos","Confirmar salida de prueba"}; return new Journey{Id=s.Journeys.Count==0?1:s.Journeys.Max(j=>j.Id)+1,PersonId=id,Kind=kind,Steps=names.Select(n=>new Step{Name=n,Done=false}).ToList()}; }
+        private static Journey NewJourney(DemoState s,int personId,string kind){ string[] names = kind=="Onboarding" ? new[]{"Preparar bienvenida","Revisar documentos ficticios","Asignar equipo de prueba","Completar inducción"} : new[]{"Revisar pendientes","Registrar entrega de equipo","Simular cierre de accesos","Confirmar salida de prueba"}; return new Journey{Id=s.Journeys.Count==0?1:s.Journeys.Max(j=>j.Id)+1,PersonId=personId,Kind=kind,Steps=names.Select(n=>new Step{Name=n,Done=false}).ToList()}; }
         /// <summary>
         /// Allows only one open offboarding per person. The person stays "Activo" until
         /// FinishJourney closes the journey.
         /// </summary>
-        public static void StartExit(DemoState s,int id){ var p=Person(s,id); if(p.Status!="Activo" || s.Journeys.Any(j=>j.PersonId==id&&j.Kind=="Offboarding"&&!j.Complete)) throw new InvalidOperationException("Elegí una persona activa sin salida en curso."); s.Journeys.Add(NewJourney(s,id,"Offboarding")); Log(s,"Salida de prueba iniciada · "+p.Name); }
+        public static void StartExit(DemoState s,int personId){ var p=Person(s,personId); if(p.Status!="Activo" || s.Journeys.Any(j=>j.PersonId==personId&&j.Kind=="Offboarding"&&!j.Complete)) throw new InvalidOperationException("Elegí una persona activa sin salida en curso."); s.Journeys.Add(NewJourney(s,personId,"Offboarding")); Log(s,"Salida de prueba iniciada · "+p.Name); }
         /// <summary>
         /// Index is zero-based. Steps can be ticked or reopened freely while the journey is open.
         /// </summary>

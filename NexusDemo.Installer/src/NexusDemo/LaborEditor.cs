@@ -79,7 +79,7 @@ namespace NexusDemo
             hours = Input("Horas ordinarias diarias pactadas", p.DailyHours.ToString(CultureInfo.InvariantCulture));
             weekly = Input("Horas ordinarias semanales pactadas", p.WeeklyHours.ToString(CultureInfo.InvariantCulture));
             Content.Children.Add(Label("Días habituales de trabajo (el descanso no debe estar marcado)"));
-            var grid = new WrapPanel();
+            var dayPanel = new WrapPanel();
             days = new CheckBox[7];
             string[] names = { "Dom", "Lun", "Mar", "Mié", "Jue", "Vie", "Sáb" };
             for (int i = 0; i < 7; i++)
@@ -87,9 +87,9 @@ namespace NexusDemo
                 // Bit i of WorkDaysMask stands for names[i], with Sunday as bit 0; the default
                 // mask 62 (binary 0111110) checks Lun through Vie.
                 days[i] = new CheckBox { Content = names[i], IsChecked = (p.WorkDaysMask & (1 << i)) != 0, Margin = new Thickness(0, 7, 15, 7) };
-                grid.Children.Add(days[i]);
+                dayPanel.Children.Add(days[i]);
             }
-            Content.Children.Add(grid);
+            Content.Children.Add(dayPanel);
             // RestDay indexes the same Sunday-first order as the day boxes; a stored value outside
             // 0 to 6 would throw IndexOutOfRangeException here.
             rest = Pick("Descanso semanal pactado", new[] { "Domingo", "Lunes", "Martes", "Miércoles", "Jueves", "Viernes", "Sábado" }, new[] { "Domingo", "Lunes", "Martes", "Miércoles", "Jueves", "Viernes", "Sábado" }[p.RestDay]);
