@@ -46,8 +46,7 @@ class Installer
             }
         };
         var main = new StackPanel();
-        var header = new TextBlock { Text = "Nexus para Windows", FontSize = 29, FontWeight = FontWeights.SemiBold, Foreground = (Brush)new BrushConverter().ConvertFromString("#116A59") };
-        main.Children.Add(header);
+        main.Children.Add(new TextBlock { Text = "Nexus para Windows", FontSize = 29, FontWeight = FontWeights.SemiBold, Foreground = (Brush)new BrushConverter().ConvertFromString("#116A59") });
         main.Children.Add(new TextBlock { Text = "Instalador de demostración · datos ficticios · sin conexión a Nexus real", Margin = new Thickness(0, 10, 0, 18), TextWrapping = TextWrapping.Wrap });
         main.Children.Add(new TextBlock { Text = "Carpeta de instalación (nueva o vacía)" });
         main.Children.Add(target);
